@@ -1,6 +1,5 @@
-using ELNEVAN.TripleMatchingLegend.Action;
+using ELNEVAN.TripleMatchingLegend.Actions;
 using ELNEVAN.TripleMatchingLegend.Com;
-using ELNEVAN.TripleMatchingLegend.Com.GE;
 using ELNEVAN.TripleMatchingLegend.UI;
 using ELNEVAN.TripleMatchingLegend.Utils;
 using FairyGUI;

@@ -3,14 +3,14 @@ using FairyGUI;
 using Nuts.ELNEVAN;
 using Nuts.ELNEVAN.Dynamic;
 using Nuts.ELNEVAN.Game;
-using ELNEVAN.TripleMatchingLegend.Action;
+using ELNEVAN.TripleMatchingLegend.Actions;
 using Nuts.ELNEVAN.Loading;
 using Mirage.Unity.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using ELNEVAN.TripleMatchingLegend.UI;
 
-namespace ELNEVAN.TripleMatchingLegend.Action
+namespace ELNEVAN.TripleMatchingLegend.Actions
 {
     /// <summary>
     /// Static loading flow run once at launch; state lives in static fields until StartGame clears

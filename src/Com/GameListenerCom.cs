@@ -9,7 +9,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
     /// <summary>
     /// Turns ad and level-start events into server log lines.
     /// </summary>
-    public class GameListenerCom
+    public class GameListenerCom : IGameCom
     {
         private GameEntity entity;
 

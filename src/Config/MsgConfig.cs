@@ -1,6 +1,6 @@
 using Mirage.Msg;
 
-using Nuts.ELNEVAN.Game.GameConst;
+using static Nuts.ELNEVAN.Game.GameConst;
 
 
 namespace ELNEVAN.TripleMatchingLegend.Config

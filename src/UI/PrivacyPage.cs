@@ -1,6 +1,6 @@
 using FairyGUI;
 using Mirage.Sys;
-using Nuts.ELNEVAN.Game.GameConst;
+using static Nuts.ELNEVAN.Game.GameConst;
 
 namespace ELNEVAN.TripleMatchingLegend.UI
 {
