@@ -15,6 +15,7 @@ namespace Player
         public const float Frame = 1f / 30;
 
         private GameObject scene;
+        private GObject toast;
 
         public Player()
         {
@@ -131,10 +132,17 @@ namespace Player
             }
         }
 
+        // Messages that scroll by and vanish while the game settles are printed as they appear.
         public void Settle()
         {
             for (int i = 0; i < 60 / Frame && EngineLoop.Step(Frame); i++)
             {
+                GObject shown = GRoot.inst.Find("com_txt_scroll");
+                if (shown != null && shown != toast)
+                {
+                    toast = shown;
+                    Console.WriteLine("[message] " + shown.asCom.GetChild("txt").text);
+                }
             }
         }
     }
