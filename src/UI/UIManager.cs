@@ -3,6 +3,7 @@ using Mirage.Sys;
 using Mirage.Unity.Core;
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 
@@ -117,9 +118,8 @@ namespace ELNEVAN.TripleMatchingLegend.UI
                 }
             }
 
-            // Keys sort as strings, so "X.10" comes before "X.9"; the last one is taken as the
-            // newest.
-            regList.Sort();
+            // Keys sort by their number, so the last one is the newest.
+            regList.Sort(Comparer<object>.Create((a, b) => int.Parse(((string)a).Split('.')[1]).CompareTo(int.Parse(((string)b).Split('.')[1]))));
 
             // If no key matches, regList is empty and this index throws.
             close((string)regList[regList.Count - 1]);
