@@ -61,6 +61,8 @@ namespace TripleMatchingLegend.Tests
             Assert.Equal(uuid, GameServerUtils.ServerData.uuid);
             Assert.DoesNotContain("Process", Output);
             Assert.Equal("AD", ScriptConst.UserSource);
+            Start(data: data, before: () => Environment.SetEnvironmentVariable("TML_PLATFORM", "Android"));
+            Assert.Equal(6, Tiles());
 
             Action saved = Saved(power: 10, maxLevel: 4, freePower: 2);
             Start(before: () =>
