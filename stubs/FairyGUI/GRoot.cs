@@ -1,5 +1,7 @@
 // Stand-in for the FairyGUI UI toolkit: the root of the screen, with the input and dump the Player uses.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
@@ -43,9 +45,12 @@ namespace FairyGUI
             return found;
         }
 
+        // A child that covers all of its parent (a dialog, the dim background) takes the touches of those drawn before it.
         private static void Find(GComponent com, string objName, ref GObject found)
         {
-            foreach (GObject child in com.drawOrder)
+            List<GObject> order = com.drawOrder.ToList();
+            int top = order.FindLastIndex(c => c.visible && c.touchable && c.x <= 0 && c.y <= 0 && c.width >= com.width && c.height >= com.height);
+            foreach (GObject child in order.Skip(Math.Max(top, 0)))
             {
                 if (!child.visible || !child.touchable)
                 {

@@ -60,7 +60,7 @@ namespace TripleMatchingLegend.Tests
         public static UserCom User => ScriptConst.User;
         public static GameMainCom Main => (GameMainCom)ScriptConst.Game.MainCom;
         public static LevelCom Level => Main.levelCom;
-        public static GComponent Page => GRoot.inst.Find("MainPage").asCom;
+        public static GComponent Page => GRoot.inst.GetChildAt(GRoot.inst.numChildren - 1).asCom.GetChildAt(0).asCom;
         public static PlayerState ServerPlayer => Server.Players[GameServerUtils.ServerData.uuid];
 
         public static void Run(params string[] commands)
