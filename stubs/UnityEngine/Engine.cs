@@ -50,11 +50,8 @@ namespace UnityEngine
     {
         Chinese,
         English,
-        French,
-        German,
         Japanese,
-        Korean,
-        Unknown
+        Korean
     }
 
     public static class Application
@@ -71,10 +68,6 @@ namespace UnityEngine
                         return SystemLanguage.Korean;
                     case "zh":
                         return SystemLanguage.Chinese;
-                    case "fr":
-                        return SystemLanguage.French;
-                    case "de":
-                        return SystemLanguage.German;
                     default:
                         return SystemLanguage.English;
                 }
@@ -122,7 +115,7 @@ namespace UnityEngine
             {
                 obj = Prefab(new TextAsset { bytes = data }.text);
             }
-            else if (type == typeof(AudioClip) || type == typeof(Sprite) || type == typeof(Texture2D))
+            else if (type == typeof(AudioClip) || type == typeof(Sprite))
             {
                 obj = (Object)Activator.CreateInstance(type);
             }
@@ -236,8 +229,6 @@ namespace UnityEngine.SceneManagement
         {
             pending = sceneName;
         }
-
-        public static Scene GetActiveScene() => active;
 
         internal static bool LoadPending()
         {

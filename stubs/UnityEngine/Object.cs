@@ -8,15 +8,7 @@ namespace UnityEngine
     {
         public string name;
 
-        public static Object Instantiate(Object original)
-        {
-            if (original is GameObject go)
-            {
-                return go.Clone(null);
-            }
-            Object copy = (Object)original.MemberwiseClone();
-            return copy;
-        }
+        public static Object Instantiate(Object original) => ((GameObject)original).Clone(null);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -106,7 +98,6 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        public bool enabled = true;
     }
 
     public class MonoBehaviour : Behaviour
@@ -121,10 +112,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in live.ToArray())
             {
-                if (mb.enabled)
-                {
-                    mb.Update();
-                }
+                mb.Update();
             }
         }
     }
@@ -135,9 +123,6 @@ namespace UnityEngine
 
         public Vector3 localPosition;
         public Transform parent { get; internal set; }
-        public int childCount => children.Count;
-
-        public Transform GetChild(int index) => children[index];
 
         public Transform Find(string n) => children.Find(t => t.gameObject.name == n);
     }
@@ -156,12 +141,10 @@ namespace UnityEngine
         public float volume = 1;
         public bool loop;
         public bool mute;
-        public bool isPlaying;
 
         public void Play()
         {
-            isPlaying = clip != null;
-            if (isPlaying && !mute)
+            if (clip != null && !mute)
             {
                 Console.WriteLine($"[audio] music {clip.name} {volume}");
             }
@@ -169,7 +152,6 @@ namespace UnityEngine
 
         public void Stop()
         {
-            isPlaying = false;
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale = 1)
@@ -182,10 +164,6 @@ namespace UnityEngine
     }
 
     public class Sprite : Object
-    {
-    }
-
-    public class Texture2D : Object
     {
     }
 
@@ -202,11 +180,6 @@ namespace UnityEngine
         public void Play()
         {
             isPlaying = true;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
         }
     }
 }
