@@ -70,15 +70,10 @@ namespace FairyGUI
         }
     }
 
-    public class GButton : GComponent
+    public class GButton : GLabel
     {
-        private string ownTitle, ownIcon;
         public bool selected;
         public Color titleColor;
-
-        public string title { get => Read("title", ownTitle); set => ownTitle = Write("title", value); }
-        public override string text { get => title; set => title = value; }
-        public override string icon { get => Read("icon", ownIcon); set => ownIcon = Write("icon", value); }
     }
 
     public class GLabel : GComponent

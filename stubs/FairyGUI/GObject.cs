@@ -13,7 +13,6 @@ namespace FairyGUI
         public Vector2 scale = Vector2.one;
         public int sortingOrder;
         public readonly EventListener onClick = new EventListener();
-        private Vector2 pivot;
 
         public GComponent parent { get; internal set; }
         public Vector2 xy { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
@@ -46,7 +45,6 @@ namespace FairyGUI
 
         public void SetPivot(float xv, float yv, bool asAnchor = false)
         {
-            pivot = new Vector2(xv, yv);
         }
 
         public virtual void Dispose()

@@ -30,21 +30,15 @@ namespace FairyGUI
 
     public class GGraph : GObject
     {
-        private GoWrapper wrapper;
-
         public void SetNativeObject(GoWrapper obj)
         {
-            wrapper = obj;
         }
     }
 
     public class GoWrapper
     {
-        internal readonly GameObject gameObject;
-
         public GoWrapper(GameObject go)
         {
-            gameObject = go;
         }
     }
 

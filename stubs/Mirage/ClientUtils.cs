@@ -23,15 +23,8 @@ namespace Mirage.Unity.Utils
         public static void SetString(string file, string key, string value)
         {
             Dictionary<string, string> values = Read(file);
-            if (value == null)
-            {
-                values.Remove(key);
-            }
-            else
-            {
-                values[key] = value;
-            }
-            File.WriteAllLines(CientDataPath(file), values.Select(kv => kv.Key + "=" + Escape(kv.Value)));
+            values[key] = value;
+            File.WriteAllLines(CientDataPath(file), values.Select(kv => kv.Key + "=" + kv.Value));
         }
 
         private static Dictionary<string, string> Read(string file)
@@ -45,31 +38,11 @@ namespace Mirage.Unity.Utils
                     int eq = line.IndexOf('=');
                     if (eq > 0)
                     {
-                        values[line.Substring(0, eq)] = Unescape(line.Substring(eq + 1));
+                        values[line.Substring(0, eq)] = line.Substring(eq + 1);
                     }
                 }
             }
             return values;
-        }
-
-        private static string Escape(string s) => s.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "\\r");
-
-        private static string Unescape(string s)
-        {
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
-            for (int i = 0; i < s.Length; i++)
-            {
-                if (s[i] == '\\' && i + 1 < s.Length)
-                {
-                    char c = s[++i];
-                    sb.Append(c == 'n' ? '\n' : c == 'r' ? '\r' : c);
-                }
-                else
-                {
-                    sb.Append(s[i]);
-                }
-            }
-            return sb.ToString();
         }
     }
 }

@@ -44,14 +44,7 @@ namespace Mirage.Msg
             {
                 return 0;
             }
-            try
-            {
-                return Convert.ToInt32(v, CultureInfo.InvariantCulture);
-            }
-            catch (Exception)
-            {
-                return 0;
-            }
+            return Convert.ToInt32(v, CultureInfo.InvariantCulture);
         }
 
         public string GetString(string key)

@@ -40,7 +40,7 @@ namespace Mirage.Unity.Res
             return (Load(name, typeof(TextAsset)) as TextAsset)?.text;
         }
 
-        // Reads one entry (by path or file name) of a zip archive asset; null when either is missing.
+        // Reads one entry of a zip archive asset; null when either is missing.
         public string LoadZipText(string zip, string entry)
         {
             TextAsset asset = Load(zip, typeof(TextAsset)) as TextAsset;
@@ -51,17 +51,6 @@ namespace Mirage.Unity.Res
             using (ZipArchive archive = new ZipArchive(new MemoryStream(asset.bytes), ZipArchiveMode.Read))
             {
                 ZipArchiveEntry found = archive.GetEntry(entry);
-                if (found == null)
-                {
-                    foreach (ZipArchiveEntry e in archive.Entries)
-                    {
-                        if (e.Name == entry)
-                        {
-                            found = e;
-                            break;
-                        }
-                    }
-                }
                 if (found == null)
                 {
                     return null;
