@@ -150,6 +150,7 @@ namespace ELNEVAN.TripleMatchingLegend {
         }
 
         public static void OnGameSceneDestroy() {
+            ScriptConst.Game.Destroy();
         }
 
         private static void OnGameActive(bool state) {

@@ -144,8 +144,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 
 			ClientUtils.SetString("ELNEVAN_TripleMatchingLegend_Energy", "energy", UserData.Energy.ToString());
 
-			// When the previous energy was -1, one less is reported to the server.
-			GameServerUtils.OnChangeEnergy(LastEnergy == -1 ? value - 1 : value, callback);
+			GameServerUtils.OnChangeEnergy(value, callback);
 
 			if (UserData.Energy < ScriptConst.InitData.EnergyLimit)
 			{

@@ -20,10 +20,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
         /// </summary>
         private string[] menus = { "level", "sound", "lang" };
 
-        /// <summary>
-        /// Sound is treated as on every time the menu opens, whatever the actual mute state.
-        /// </summary>
-        private bool soundSelected = true;
+        private bool soundSelected = !ScriptConst.AudioM.Mute;
 
         public void OnCreate(GComponent root)
         {
@@ -42,7 +39,6 @@ namespace ELNEVAN.TripleMatchingLegend.UI
             GTextInput text_uuid = root.GetChild("uuid").asTextInput;
             text_uuid.editable = false;
             text_uuid.text = GameServerUtils.ServerData.uuid;
-            soundSelected = true;
         }
 
         public void OnDestroy()
@@ -81,7 +77,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
             GTextField title = item.GetChild("txt").asTextField;
             GImage arrow = item.GetChild("arrow").asImage;
 
-            bg.url = "ui://TripleMatchingLegendUI/icon_" + menus[index];
+            bg.url = "ui://TripleMatchingLegendUI/icon_" + menus[index] + (index == 1 && !soundSelected ? "0" : "");
             title.text = ScriptConst.I18nM.GetString(menus[index]);
             // The sound item (index 1) toggles in place and does not navigate, so it has no arrow.
             arrow.visible = index != 1;

@@ -272,14 +272,14 @@ namespace TripleMatchingLegend.Tests
             Assert.True(Has("EnergyBuyPage"));
             Assert.Equal(Text("free_energy_left_count", 1), Child("txt"));
             Run("tap btn");
-            // From -1 the claim of 2 is reported as 1, and the server's answer is kept.
-            Assert.Equal((0, 0, 0), (User.UserData.Energy, ServerPlayer.Power, ServerPlayer.FreePower));
+            Assert.Equal((1, 1, 0), (User.UserData.Energy, ServerPlayer.Power, ServerPlayer.FreePower));
             Assert.True(Has("WinPage"));
             Run("tap btn_once");
             ClearBoard();
-            ClearBoard();
             Run("tap btn_once");
             Run("tap " + Cells()[0].name, "tap btn_prompt");
+            ClearBoard();
+            Run("tap btn_once");
             ClearBoard();
             GButton claim = GRoot.inst.Find("EnergyBuyPage").asCom.GetChild("btn").asButton;
             Assert.True(claim.grayed);

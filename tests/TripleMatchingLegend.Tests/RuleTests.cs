@@ -138,6 +138,36 @@ namespace TripleMatchingLegend.Tests
         }
 
         [Fact]
+        public void EnergyRecoversFromMinusOneOnBothSides()
+        {
+            Start(before: Saved(power: 0));
+            Run("tap btn");
+            Assert.Equal((-1, -1), (User.UserData.Energy, ServerPlayer.Power));
+            Run("wait 300");
+            Assert.Equal((0, 0), (User.UserData.Energy, ServerPlayer.Power));
+        }
+
+        [Fact]
+        public void AGameSceneLeftBehindNoLongerHearsTheAds()
+        {
+            Start(before: Saved(power: 20, maxLevel: 4));
+            Run("tap btn_menu", "tap lang", "tap jp", "tap btn_menu", "tap lang", "tap en", "tap btn_refresh");
+            Assert.Single(Server.Lines, l => l.Contains(ServerPlayer.Uuid + " ad.inter.start"));
+            Assert.Single(Server.Lines, l => l.Contains(ServerPlayer.Uuid + " ad.inter.end"));
+        }
+
+        [Fact]
+        public void TheMenuShowsTheMuteItOpensWith()
+        {
+            Start(before: Saved(power: 20, maxLevel: 2));
+            Run("tap btn_menu", "tap sound", "tap close", "tap btn_menu");
+            Assert.Equal("ui://TripleMatchingLegendUI/icon_sound0", GRoot.inst.Find("sound").icon);
+            Run("tap sound");
+            Assert.False(ScriptConst.AudioM.Mute);
+            Assert.Equal("ui://TripleMatchingLegendUI/icon_sound", GRoot.inst.Find("sound").icon);
+        }
+
+        [Fact]
         public void ClosingByTypeTakesTheNewestDialogAndTheDimBackgroundFollowsTheDialogs()
         {
             Start(before: Saved(power: 20, maxLevel: 2));
