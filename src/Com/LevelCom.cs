@@ -382,15 +382,12 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 							.Play((bool r) =>
 							{
 								Log.Debug("【LevelCom】Play inter AD : " + r);
-								if (r)
+								GameServerUtils.OnChangeHighestLevel(level, () =>
 								{
-									GameServerUtils.OnChangeHighestLevel(level, () =>
-									{
-										levelMoney = GameServerUtils.ServerData.currentLevelMoney;
-										ScriptConst.Game.SendMsg(new MsgData("OnLevelMoney@LevelCom").SetData("money", levelMoney));
-									});
-								}
-								else
+									levelMoney = GameServerUtils.ServerData.currentLevelMoney;
+									ScriptConst.Game.SendMsg(new MsgData("OnLevelMoney@LevelCom").SetData("money", levelMoney));
+								});
+								if (!r)
 								{
 									PubUtils.ShowScrollMsg(ScriptConst.I18nM.GetString("ad_fail"));
 

@@ -104,8 +104,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 				float time = 0.3f;
 				GTween.To(btn.xy, end, time).SetTarget(btn).OnUpdate((GTweener tweener) =>
 				{
-					// deltaValue here is used as the absolute position at each update.
-					btn.position = tweener.deltaValue.vec2;
+					btn.position = tweener.value.vec2;
 
 				}).SetEase(EaseType.QuadInOut).OnComplete(OnMoveEnd);
 			}
@@ -115,7 +114,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 				float time = 0.1f;
 				GTween.To(btn.xy, end, time).SetTarget(btn).OnUpdate((GTweener tweener) =>
 				{
-					btn.position = tweener.deltaValue.vec2;
+					btn.position = tweener.value.vec2;
 
 				}).SetEase(EaseType.QuadInOut).OnComplete(OnMoveEnd);
 			}

@@ -219,11 +219,11 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 			if (!string.IsNullOrEmpty(GameServerUtils.ServerData.maxLevel))
 			{
 				int maxLevel = int.Parse(GameServerUtils.ServerData.maxLevel);
+				// The server value is treated as the highest level cleared, so play continues
+				// from the next one.
+				maxLevel = maxLevel + 1;
 				if (maxLevel != UserData.Level)
 				{
-					// The server value is treated as the highest level cleared, so play continues
-					// from the next one; that is why it is compared with Level before adding 1.
-					maxLevel = maxLevel + 1;
 					ChangeLevel(maxLevel);
 				}
 			}

@@ -32,9 +32,8 @@ namespace ELNEVAN.TripleMatchingLegend.UI
             this.list.onClickItem.Add(this.onClickItem);
 
             this.list.numItems = ScriptConst.TotalNum;
-            // Scrolls to index Level, which is the item after the current level, since item index
-            // i shows level i + 1.
-            this.list.ScrollToView(ScriptConst.User.UserData.Level, true);
+            // Scrolls to the current level, at index Level - 1, since item index i shows level i + 1.
+            this.list.ScrollToView(ScriptConst.User.UserData.Level - 1, true);
         }
 
         public void OnDestroy()
@@ -70,6 +69,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
                 btn.selected = true;
                 btn.touchable = true;
                 btn.titleColor = new Color(0.5647059f, 0.1882353f, 0.07058824f);
+                icon.url = "ui://TripleMatchingLegendUI/lv_bg1";
             }
             else
             {

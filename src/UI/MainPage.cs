@@ -172,8 +172,8 @@ namespace ELNEVAN.TripleMatchingLegend.UI
                 if (0 == skewingx)
                 {
                     var firstItem = tiers.GetChildAt(0);
-                    skewingx = firstItem.width + tiers.lineGap;
-                    skewingy = firstItem.height + tiers.columnGap;
+                    skewingx = firstItem.width + tiers.columnGap;
+                    skewingy = firstItem.height + tiers.lineGap;
                 }
 
                 for (int item = 0; item < tiers.numItems; item++)
@@ -487,6 +487,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
                 // repeats this check.
                 if (null != com.levelCom && com.currentLevel == 2)
                 {
+                    guideCom?.Dispose();
                     guideCom = ScriptConst.UIM.CreateObject("com_guide").asCom;
                     guideCom.rotation = -120;
                     guideCom.SetXY(moneyBtn.x + 150, moneyBtn.y - 120);
@@ -516,6 +517,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
         {
             if (com.currentLevel == 2 && "AD".Equals(ScriptConst.UserSource))
             {
+                guideCom?.Dispose();
                 guideCom = ScriptConst.UIM.CreateObject("com_guide").asCom;
                 guideCom.rotation = -120;
                 guideCom.SetXY(moneyBtn.x + 150, moneyBtn.y - 120);

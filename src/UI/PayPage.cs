@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ELNEVAN.TripleMatchingLegend.Utils;
 using FairyGUI;
 using Mirage.Msg;
@@ -64,7 +65,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
             // With no money string from the server, max stays 0 and the count-up runs toward zero.
             if (!string.IsNullOrEmpty(GameServerUtils.ServerData.money))
             {
-                max = float.Parse(GameServerUtils.ServerData.money);
+                max = float.Parse(GameServerUtils.ServerData.money, CultureInfo.InvariantCulture);
             }
 
             // Start value is random below the target; with max of 1 or less the range goes
@@ -123,10 +124,10 @@ namespace ELNEVAN.TripleMatchingLegend.UI
 
                 // Below the cash-out threshold, the tip shows the missing amount rounded up, e.g.
                 // threshold 100 and money 97.4 gives 3.
-                if (float.Parse(GameServerUtils.ServerData.money) < ScriptConst.MaxMoney)
+                if (float.Parse(GameServerUtils.ServerData.money, CultureInfo.InvariantCulture) < ScriptConst.MaxMoney)
                 {
                     PubUtils.ShowScrollMsg(ScriptConst.I18nM.GetString("pay_cash_tip3",
-                        Mathf.CeilToInt(ScriptConst.MaxMoney - float.Parse(GameServerUtils.ServerData.money))));
+                        Mathf.CeilToInt(ScriptConst.MaxMoney - float.Parse(GameServerUtils.ServerData.money, CultureInfo.InvariantCulture))));
                 }
                 else
                 {

@@ -26,7 +26,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
 
         private DialogInfo mainInfo;
         private readonly Hashtable table = new Hashtable();
-        private readonly Stack stack = new Stack();
+        private readonly ArrayList stack = new ArrayList();
 
         public UIManager()
         {
@@ -84,7 +84,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
                 {
                     this.root.AddChild(viewCom);
                     this.table.Add(key, info);
-                    this.stack.Push(info);
+                    this.stack.Add(info);
                     if (!name.Equals("LoadingPage"))
                     {
                         ScriptConst.AudioM.PlaySound("open_page");
@@ -133,9 +133,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
                 info.Dialog.OnDestroy();
                 info.ViewCom.Dispose();
                 table.Remove(name);
-                // Pop removes the top entry whatever dialog was closed, so it assumes the closed
-                // dialog is the top one.
-                stack.Pop();
+                stack.Remove(info);
             }
             else
             {
@@ -150,7 +148,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
 
             if (stack.Count > 0)
             {
-                DialogInfo top_info = (DialogInfo)stack.Peek();
+                DialogInfo top_info = (DialogInfo)stack[stack.Count - 1];
                 if (top_info != null && top_info.ViewCom != null)
                 {
                     top_info.ViewCom.visible = true;

@@ -3,6 +3,7 @@ using ELNEVAN.TripleMatchingLegend.Utils;
 using FairyGUI;
 using Mirage.Msg;
 using Mirage.Unity.Core;
+using System.Globalization;
 
 using UnityEngine;
 
@@ -132,7 +133,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
             if (!string.IsNullOrEmpty(money))
             {
                 // A missing money field keeps the last amount and shows "???".
-                levelMoney = float.Parse(money);
+                levelMoney = float.Parse(money, CultureInfo.InvariantCulture);
             }
             moneyTxt.text =( string.IsNullOrEmpty(money)?"???":money )+ScriptConst.I18nM.GetString("cash_unit");
         }

@@ -101,6 +101,9 @@ namespace ELNEVAN.TripleMatchingLegend.Utils {
             gameServer.Request(ActToURL("pass"), (string text) => {
                 Log.Debug("OnPassLevel CallBack:" + text);
                 JSONNode obj = JSON.Parse(text);
+                if (obj == null) {
+                    return;
+                }
                 ServerData.maxLevel = obj["maxLevel"].Value;
 
                 // "en" and "cn" use the plain field names; other languages use prefixed ones, such
@@ -121,6 +124,9 @@ namespace ELNEVAN.TripleMatchingLegend.Utils {
         public static void GetMoneyInfo(Action callback) {
             gameServer.Request(ActToURL("money_info"), (string text) => {
                 JSONNode jn = JSON.Parse(text);
+                if (jn == null) {
+                    return;
+                }
                 string moneyStr = "";
                 if (ScriptConst.Lang == "en" || ScriptConst.Lang == "cn") {
                     moneyStr = jn["money"].Value;
@@ -135,6 +141,9 @@ namespace ELNEVAN.TripleMatchingLegend.Utils {
         public static void GetLevelMoneyInfo(Action callback, int level) {
             gameServer.Request(ActToURL("level_money"), (string text) => {
                 JSONNode jn = JSON.Parse(text);
+                if (jn == null) {
+                    return;
+                }
                 // This always uses the prefixed name, so for "en" it reads "en_money".
                 ServerData.currentLevelMoney = jn[ScriptConst.Lang + "_money"].Value;
                 callback?.Invoke();
@@ -145,6 +154,9 @@ namespace ELNEVAN.TripleMatchingLegend.Utils {
             gameServer.Request(ActToURL("power"), (string text) => {
                 Log.Debug("OnChangeEnergy：" + text);
                 JSONNode jn = JSON.Parse(text);
+                if (jn == null) {
+                    return;
+                }
                 ServerData.power = jn["power"].Value;
                 ScriptConst.User.CheckEnergyData();
                 callback?.Invoke();
@@ -155,6 +167,9 @@ namespace ELNEVAN.TripleMatchingLegend.Utils {
             gameServer.Request(ActToURL("free_power"), (string text) => {
                 Log.Debug("OnChangeFreePower：" + text);
                 JSONNode jn = JSON.Parse(text);
+                if (jn == null) {
+                    return;
+                }
                 ServerData.freePower = jn["value"].Value;
                 ScriptConst.User.CheckFreeEnergyData();
             }, "value", value);

@@ -31,6 +31,10 @@ namespace FairyGUI
 
         public void ScrollToView(int index, bool ani = false)
         {
+            if (index < 0 || index >= count)
+            {
+                throw new ArgumentOutOfRangeException(nameof(index));
+            }
             int page = Page();
             if (isVirtual && (index < first || index >= first + page))
             {

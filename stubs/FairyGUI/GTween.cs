@@ -71,14 +71,14 @@ namespace FairyGUI
         private Action<Vector2> setter;
 
         // The tween's current value.
-        public readonly TweenValue deltaValue = new TweenValue();
+        public readonly TweenValue value = new TweenValue();
 
         internal GTweener(Vector2 start, Vector2 end, float duration)
         {
             this.start = start;
             this.end = end;
             this.duration = duration;
-            deltaValue.vec2 = start;
+            value.vec2 = start;
         }
 
         public GTweener SetTarget(object value)
@@ -133,8 +133,8 @@ namespace FairyGUI
             }
             float t = duration > 0 ? Mathf.Clamp01((elapsed - delay) / duration) : 1;
             float k = ease == EaseType.QuadInOut ? (t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t)) : t;
-            deltaValue.vec2 = path != null ? path.GetPointAt(k) : t >= 1 ? end : start + (end - start) * k;
-            setter?.Invoke(deltaValue.vec2);
+            value.vec2 = path != null ? path.GetPointAt(k) : t >= 1 ? end : start + (end - start) * k;
+            setter?.Invoke(value.vec2);
             update?.Invoke(this);
             return t >= 1;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -8,6 +9,7 @@ using ELNEVAN.TripleMatchingLegend.Utils;
 using FairyGUI;
 using Mirage.Unity.Utils;
 using Mirage.Utils;
+using UnityEngine;
 using Xunit;
 using static TripleMatchingLegend.Tests.Game;
 
@@ -74,6 +76,13 @@ namespace TripleMatchingLegend.Tests
             // 10 from the server, 2 recovered in 700 s offline, 1 spent on level 5.
             Assert.Equal((5, 11, 2), (User.UserData.Level, User.UserData.Energy, User.RemainRewardEnergyCount));
             Assert.Contains("GameScene", Output);
+
+            // Out of the server's reach, the game still starts, and no reply is read.
+            Server.Stop();
+            Start();
+            Server.Start();
+            Assert.Contains("GameScene", Output);
+            Assert.DoesNotContain("Exception", Output);
         }
 
         [Fact]
@@ -119,6 +128,9 @@ namespace TripleMatchingLegend.Tests
             Run("tap " + a.name, "tap " + b.name);
             Run("tap " + Cells().First(c => c.icon == a.icon).name);
             Assert.Equal(new[] { a.icon, a.icon, b.icon }, Tray());
+            Vector2 slot = Page.GetChild("item_pos").xy;
+            Assert.Equal(new[] { slot.x, slot.x + 118, slot.x + 236 }, Enumerable.Range(1, 18).Select(i => Page.GetChild("item" + i))
+                .Where(t => t.visible).OrderBy(t => t.sortingOrder).Select(t => t.x));
             Run("tap " + Cells().First(c => c.icon == a.icon).name);
             Assert.Equal(new[] { b.icon }, Tray());
             Assert.False(Has("WinPage"));
@@ -134,6 +146,20 @@ namespace TripleMatchingLegend.Tests
             ClearBoard();
             Assert.True(Has("WinPage"));
             Assert.Contains(Server.Lines, l => l.Contains(ServerPlayer.Uuid + " ad.inter.end"));
+            Assert.Equal(4, ServerPlayer.MaxLevel);
+
+            // A win still counts when its interstitial fails.
+            Start(before: Saved(power: 20, maxLevel: 3));
+            while (Tiles() > 3)
+            {
+                Run("tap btn_prompt");
+            }
+            Environment.SetEnvironmentVariable("TML_ADS", "off");
+            while (Cells().Count > 0)
+            {
+                Run("tap " + Cells()[0].name);
+            }
+            Assert.Contains("[message] " + Text("ad_fail"), Output);
             Assert.Equal(4, ServerPlayer.MaxLevel);
         }
 
@@ -314,6 +340,11 @@ namespace TripleMatchingLegend.Tests
             Assert.Equal("jp", ClientUtils.GetString("tml.props", "lang"));
             Run("tap btn_menu");
             Assert.Equal("メニュー", GRoot.inst.Find("MenuPage").asCom.GetChild("bg").text);
+
+            // The list scrolls to the last level too.
+            Start(before: Saved(power: 20, maxLevel: 9));
+            Run("tap btn_menu", "tap level");
+            Assert.True(GRoot.inst.Find("LevelsPage").asCom.GetChild("list").asCom.GetChild("10").asButton.selected);
         }
 
         [Fact]
@@ -336,6 +367,14 @@ namespace TripleMatchingLegend.Tests
 
             Run("tap btn_money");
             Assert.Equal(Text("got_it_tip2"), GRoot.inst.Find("MsgPage").asCom.GetChild("txt").text);
+
+            // The server's amounts read the same where a comma is the decimal separator.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Start("campaign", Saved(power: 20, maxLevel: 2, money: 20.5m));
+            Run("tap btn_money", "tap btn");
+            CultureInfo.CurrentCulture = culture;
+            Assert.Contains("[message] " + Text("pay_cash_tip3", 30), Output);
         }
 
         [Fact]

@@ -182,6 +182,15 @@ namespace TripleMatchingLegend.Tests
             Run("tap close");
             Assert.False(Has("CoinBuyPage"));
             Assert.False(dim.visible);
+
+            // A dialog closed from under the top one takes only itself off the stack.
+            ScriptConst.UIM.Open(new CoinBuyPage(3));
+            GComponent under = GRoot.inst.Find("CoinBuyPage").asCom;
+            ScriptConst.UIM.Open(new CoinBuyPage(4));
+            ScriptConst.UIM.Close(under);
+            ScriptConst.UIM.Open(new CoinBuyPage(5));
+            Run("tap close");
+            Assert.Equal("+4", GRoot.inst.Find("CoinBuyPage").asCom.GetChild("txt").text);
         }
 
         [Fact]
