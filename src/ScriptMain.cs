@@ -89,7 +89,7 @@ namespace ELNEVAN.TripleMatchingLegend {
             AssetAction.LoadAsset();
 
             ScriptConst.InitData = DataUtils.InitData();
-            ScriptConst.TotalNum = DataUtils.ReadMumDataJson();
+            ScriptConst.TotalNum = DataUtils.ReadNumDataJson();
 
             // Any existing User entity is destroyed first, so a re-init never leaves two entities
             // with the same name.
@@ -121,7 +121,7 @@ namespace ELNEVAN.TripleMatchingLegend {
                 Log.Debug("GameServer Init OK！！！");
                 
                 ScriptConst.User.CheckData();
-                ScriptConst.User.OfflineRecoverEnerey();
+                ScriptConst.User.OfflineRecoverEnergy();
 
                 LoadingAction.Init(loading);
             });

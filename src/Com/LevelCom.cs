@@ -716,7 +716,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 		/// <summary>
 		/// Free undo with the same steps as Undo but no cost. It expects a non-empty tray.
 		/// </summary>
-		public void VideUndo()
+		public void VideoUndo()
 		{
 			TileCom tile = (TileCom)select_tilecom[select_tilecom.Count - 1];
 

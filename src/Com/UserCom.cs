@@ -68,7 +68,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 		/// <summary>
 		/// 离线恢复体力
 		/// </summary>
-		public void OfflineRecoverEnerey()
+		public void OfflineRecoverEnergy()
 		{
 			// Recovery only reaches EnergyLimit - 1, so the limit itself is reached only in other
 			// ways.

@@ -47,7 +47,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI {
             GameServerUtils.GetMoneyInfo(() => {
                 PubUtils.OpenMsgPage("got_it_tip2");
             }, () => {
-                GameServerUtils.FilAccountInfo(input0.text, input1.text, input2.text, () => {
+                GameServerUtils.FillAccountInfo(input0.text, input1.text, input2.text, () => {
                     PubUtils.OpenMsgPage("got_it_tip1", () => {
                         ScriptConst.UIM.Close(view);
                         ScriptConst.UIM.Close(typeof(PayPage));

@@ -70,11 +70,11 @@ namespace ELNEVAN.TripleMatchingLegend.UI
                 if (r)
                 {
                     GameMainCom game = (GameMainCom)ScriptConst.Game.MainCom;
-                    // A successful reward ad revives the player by calling VideUndo three times in
+                    // A successful reward ad revives the player by calling VideoUndo three times in
                     // a row.
                     for (int i = 0; i < 3; ++i)
                     {
-                        game.levelCom.VideUndo();
+                        game.levelCom.VideoUndo();
                     }
 
                     ScriptConst.UIM.Close(this.view);

@@ -370,14 +370,14 @@ namespace ELNEVAN.TripleMatchingLegend.UI
         /// Draws one cell. Hidden cells become untouchable and return early. Visible cells get
         /// their touchable state, their icon, and a mask (mash) shown when they cannot be touched.
         /// </summary>
-        private void RenderListItem(int imdex, GObject obj)
+        private void RenderListItem(int index, GObject obj)
         {
             if (null == obj)
                 return;
             int tire = int.Parse(obj.parent.name[obj.parent.name.Length-1].ToString()) - 1;
-            bool visible = com.levelCom.GetVisible(tire, imdex);
+            bool visible = com.levelCom.GetVisible(tire, index);
             GButton item = obj.asButton;
-            item.name = tire + "_" + imdex;
+            item.name = tire + "_" + index;
             GLoader bg = item.GetChild("bg").asLoader;
             bg.url = this.com.levelCom.bg_string;
             // The early return happens only when a hidden cell is still touchable. A hidden cell
@@ -393,9 +393,9 @@ namespace ELNEVAN.TripleMatchingLegend.UI
             {
                 obj.visible = visible;
             }
-            bool touchable = com.levelCom.GetTouchable(tire, imdex);
+            bool touchable = com.levelCom.GetTouchable(tire, index);
             obj.touchable = touchable;
-            item.icon = this.com.levelCom.GetFoodName(tire, imdex);
+            item.icon = this.com.levelCom.GetFoodName(tire, index);
             GObject mash = item.GetChild("mash");
             mash.visible = !touchable;
         }

@@ -28,7 +28,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
         /// </summary>
         private int times = 20;
         private float current;
-        private float temp;
+        private float tick;
 
         public void OnCreate(GComponent root)
         {
@@ -76,7 +76,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
                 current = 0;
             }
             moneyTxt.text = current.ToString();
-            temp = 0;
+            tick = 0;
             
             // Registering starts the per-frame count-up; OnFrame removes itself once the target is
             // reached.
@@ -138,17 +138,17 @@ namespace ELNEVAN.TripleMatchingLegend.UI
 
         public Single OnFrame()
         {
-            temp++;
+            tick++;
             
             // Step per tick; with max 50, current 10 and 20 ticks, each tick adds 2, so tick 5
             // shows 20.00.
             float add = (max - current) / times;
-            moneyTxt.text = string.Format("{0:F}", current + add * temp);
+            moneyTxt.text = string.Format("{0:F}", current + add * tick);
             
             
             // The last tick writes the exact target to avoid float drift and stops the frame
             // callback.
-            if (temp >= times)
+            if (tick >= times)
             {
                 moneyTxt.text = max.ToString();
                 ObjectBus.Remove(this);

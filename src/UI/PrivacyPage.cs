@@ -66,8 +66,8 @@ namespace ELNEVAN.TripleMatchingLegend.UI
             string data = Res.LoadText("privacy_text" + type);
             if (!string.IsNullOrEmpty(data))
             {
-                GLabel lable = obj.asLabel;
-                lable.title = data;
+                GLabel label = obj.asLabel;
+                label.title = data;
             }
             else
             {

@@ -27,7 +27,7 @@ namespace ELNEVAN.TripleMatchingLegend.Utils {
             return init;
         }
 
-        public static int ReadMumDataJson() {
+        public static int ReadNumDataJson() {
             JSONNode mData = JSON.Parse(GameConst.Res.LoadZipText("level_datas","init_data.json"));
             var mdata = mData["num"].AsInt;
             return mdata;

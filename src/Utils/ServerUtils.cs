@@ -49,9 +49,9 @@ namespace ELNEVAN.TripleMatchingLegend.Utils {
 
             gameServer.Init(ActToURL("init_client"), ServerData.uuid, (string text) => {
                 if (string.IsNullOrEmpty(ServerData.uuid) && !string.IsNullOrEmpty(text)) {
-                    JSONNode ssss = JSON.Parse(text);
-                    Log.Debug(string.Format("init_client: {0}", ssss));
-                    ServerData.uuid = ssss["uuid"].Value;
+                    JSONNode jn = JSON.Parse(text);
+                    Log.Debug(string.Format("init_client: {0}", jn));
+                    ServerData.uuid = jn["uuid"].Value;
                     ClientUtils.SetString("ELNEVAN_TripleMatchingLegend_ClientID", "uuid", ServerData.uuid);
                 }
 
@@ -176,7 +176,7 @@ namespace ELNEVAN.TripleMatchingLegend.Utils {
         }
 
         #region 用户充值
-        public static void FilAccountInfo(string account, string name, string mail, Action callback) {
+        public static void FillAccountInfo(string account, string name, string mail, Action callback) {
             Log.Debug("Fill User Account Info");
 
             gameServer.Request(ActToURL("money_request"), (string text) => {
