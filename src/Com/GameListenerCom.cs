@@ -2,6 +2,7 @@ using Mirage.Msg;
 using Mirage.Unity.Entity;
 using Mirage.Unity.Core;
 using ELNEVAN.TripleMatchingLegend.Utils;
+using ELNEVAN.TripleMatchingLegend.Config;
 
 
 namespace ELNEVAN.TripleMatchingLegend.Com
@@ -29,7 +30,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
             ScriptConst.ADEntity.AddListener("LoadFail@InterADCom", LoadFail_InterAD);
 
             // Level starts come from GameMainCom on this same entity.
-            this.entity.AddListener("OnLevelStart@GameMainCom", OnLevelStart);
+            this.entity.AddListener(MsgConfig.MSG_OnLevelStart, OnLevelStart);
 
         }
         public void OnDestroy()
@@ -43,7 +44,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
             ScriptConst.ADEntity.RemoveListener("PlayFail@InterADCom", PlayFail_InterAD);
             ScriptConst.ADEntity.RemoveListener("LoadFail@InterADCom", LoadFail_InterAD);
 
-            this.entity.RemoveListener("OnLevelStart@GameMainCom", OnLevelStart);
+            this.entity.RemoveListener(MsgConfig.MSG_OnLevelStart, OnLevelStart);
 
 
             entity = null;

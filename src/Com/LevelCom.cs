@@ -1,3 +1,4 @@
+using ELNEVAN.TripleMatchingLegend.Config;
 using ELNEVAN.TripleMatchingLegend.UI;
 using ELNEVAN.TripleMatchingLegend.Utils;
 using FairyGUI;
@@ -84,8 +85,8 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 				}
 			}
 			select_tilecom = null;
-			entity.RemoveListener("OnMoveEnd@LevelCom", OnMoveEnd);
-			entity.RemoveListener("OnClearEnd@LevelCom", OnClearEnd);
+			entity.RemoveListener(MsgConfig.MSG_OnMoveEnd, OnMoveEnd);
+			entity.RemoveListener(MsgConfig.MSG_OnClearEnd, OnClearEnd);
 			entity = null;
 		}
 
@@ -98,8 +99,8 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 			com = (GameMainCom)ScriptConst.Game.MainCom;
 			// Tiles report back through these two messages on this entity, so they must be
 			// registered before any tile can be added.
-			entity.AddListener("OnMoveEnd@LevelCom", OnMoveEnd);
-			entity.AddListener("OnClearEnd@LevelCom", OnClearEnd);
+			entity.AddListener(MsgConfig.MSG_OnMoveEnd, OnMoveEnd);
+			entity.AddListener(MsgConfig.MSG_OnClearEnd, OnClearEnd);
 		}
 
 		/// <summary>
@@ -110,7 +111,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 			// Random.Range with ints excludes the upper bound, so the +1 makes TileNum itself
 			// reachable.
 			int index = UnityEngine.Random.Range(1, ScriptConst.TileNum + 1);
-			bg_string = UIPackage.GetItemURL("TripleMatchingLegendUI", "tile" + index.ToString());
+			bg_string = UIPackage.GetItemURL(ScriptConst.UIPackageName, "tile" + index.ToString());
 			
 			this.level = level;
 			undo_num = 1;
@@ -131,7 +132,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 			// swaps existing names.
 			RandomInitFoodName();
 			RandomItem();
-			ScriptConst.Game.SendMsg("OnRefreshMapActivity@LevelCom");
+			ScriptConst.Game.SendMsg(MsgConfig.MSG_OnRefreshMapActivity);
 			
 		}
 
@@ -196,7 +197,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 								len = 0;
 							}
 							int index = num + len + 1;
-							food_name = UIPackage.GetItemURL("TripleMatchingLegendUI", "item" + index.ToString());
+							food_name = UIPackage.GetItemURL(ScriptConst.UIPackageName, "item" + index.ToString());
 						}
 						citem.food_name[j] = food_name;
 						count++;
@@ -385,7 +386,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 								GameServerUtils.OnChangeHighestLevel(level, () =>
 								{
 									levelMoney = GameServerUtils.ServerData.currentLevelMoney;
-									ScriptConst.Game.SendMsg(new MsgData("OnLevelMoney@LevelCom").SetData("money", levelMoney));
+									ScriptConst.Game.SendMsg(new MsgData(MsgConfig.OnLevelMoney).SetData("money", levelMoney));
 								});
 								if (!r)
 								{
@@ -400,7 +401,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 							GameServerUtils.OnChangeHighestLevel(level, () =>
 							{
 								levelMoney = GameServerUtils.ServerData.currentLevelMoney;
-								ScriptConst.Game.SendMsg(new MsgData("OnLevelMoney@LevelCom").SetData("money", levelMoney));
+								ScriptConst.Game.SendMsg(new MsgData(MsgConfig.OnLevelMoney).SetData("money", levelMoney));
 							});
 						}
 					});
@@ -513,7 +514,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 			// OnSetMapItem already see it gone.
 			item.x_y_activate[index] = false;
 			//发送消息：数据刷新
-			ScriptConst.Game.SendMsg(new MsgData("OnSetMapItem@LevelCom").SetData("index", index).SetData("tire", tier));
+			ScriptConst.Game.SendMsg(new MsgData(MsgConfig.MSG_OnSetMapItem).SetData("index", index).SetData("tire", tier));
 
 
 			AddSelectItem(tier, index, item.food_name[index]);
@@ -701,7 +702,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 				cur_level_data.GetItem(tile.tier).food_name[tile.index] = tile.food_name;
 
 				//发送消息：数据刷新
-				ScriptConst.Game.SendMsg(new MsgData("OnSetMapItem@LevelCom").SetData("index", tile.index).SetData("tire", tile.tier));
+				ScriptConst.Game.SendMsg(new MsgData(MsgConfig.MSG_OnSetMapItem).SetData("index", tile.index).SetData("tire", tile.tier));
 				ClearTileCom(select_tilecom.Count - 1);
 
 				return true;
@@ -724,7 +725,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 			cur_level_data.GetItem(tile.tier).food_name[tile.index] = tile.food_name;
 
 			//发送消息：数据刷新
-			ScriptConst.Game.SendMsg(new MsgData("OnSetMapItem@LevelCom").SetData("index", tile.index).SetData("tire", tile.tier));
+			ScriptConst.Game.SendMsg(new MsgData(MsgConfig.MSG_OnSetMapItem).SetData("index", tile.index).SetData("tire", tile.tier));
 			ClearTileCom(select_tilecom.Count - 1);
 		}
 

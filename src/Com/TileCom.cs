@@ -1,3 +1,4 @@
+using ELNEVAN.TripleMatchingLegend.Config;
 using FairyGUI;
 using Mirage.Msg;
 using Mirage.Unity.Entity;
@@ -128,7 +129,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 			is_move = false;
 			is_usable = true;
 			GameMainCom mainCom = (GameMainCom)ScriptConst.Game.GetCom(typeof(GameMainCom));
-			mainCom.levelCom.Entity.SendMsg(new MsgData("OnMoveEnd@LevelCom").SetData("food_name", food_name));
+			mainCom.levelCom.Entity.SendMsg(new MsgData(MsgConfig.MSG_OnMoveEnd).SetData("food_name", food_name));
 			btn.GetTransition("t1").Play();
 		}
 
@@ -148,7 +149,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 		{
 			eliminate.visible = false;
 			GameMainCom mainCom = (GameMainCom)ScriptConst.Game.GetCom(typeof(GameMainCom));
-			mainCom.levelCom.Entity.SendMsg(new MsgData("OnClearEnd@LevelCom").SetData("food_name", food_name));
+			mainCom.levelCom.Entity.SendMsg(new MsgData(MsgConfig.MSG_OnClearEnd).SetData("food_name", food_name));
 		}
 
 		/// <summary>

@@ -1,3 +1,4 @@
+using ELNEVAN.TripleMatchingLegend.Config;
 using ELNEVAN.TripleMatchingLegend.Utils;
 using Mirage.Msg;
 using Mirage.Unity.Core;
@@ -111,7 +112,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 			UserData.Level = value;
 			if (Entity != null)
 			{
-				Entity.SendMsg(new MsgData("PropChange@UserCom").SetData("name", "Level").SetData("value", UserData.Level).SetData("change", value));
+				Entity.SendMsg(new MsgData(MsgConfig.MSG_UserPropChange).SetData("name", "Level").SetData("value", UserData.Level).SetData("change", value));
 			}
 
 			ClientUtils.SetString("ELNEVAN_TripleMatchingLegend_Level", "level", value.ToString());
@@ -139,7 +140,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 			UserData.Energy += value;
 			if (Entity != null)
 			{
-				Entity.SendMsg(new MsgData("PropChange@UserCom").SetData("name", "Energy").SetData("value", UserData.Energy).SetData("change", value));
+				Entity.SendMsg(new MsgData(MsgConfig.MSG_UserPropChange).SetData("name", "Energy").SetData("value", UserData.Energy).SetData("change", value));
 			}
 
 			ClientUtils.SetString("ELNEVAN_TripleMatchingLegend_Energy", "energy", UserData.Energy.ToString());
@@ -170,7 +171,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 			UserData.Gold += value;
 			if (Entity != null)
 			{
-				Entity.SendMsg(new MsgData("PropChange@UserCom").SetData("name", "Gold").SetData("value", UserData.Gold).SetData("change", value));
+				Entity.SendMsg(new MsgData(MsgConfig.MSG_UserPropChange).SetData("name", "Gold").SetData("value", UserData.Gold).SetData("change", value));
 			}
 			ClientUtils.SetString("ELNEVAN_TripleMatchingLegend_Gold", "gold", UserData.Gold.ToString());
 			return true;

@@ -8,6 +8,7 @@ using UnityEngine;
 using Nuts.ELNEVAN.Game;
 using ELNEVAN.TripleMatchingLegend.Utils;
 using ELNEVAN.TripleMatchingLegend.Com;
+using ELNEVAN.TripleMatchingLegend.Config;
 using Nuts.PPA.Com.AppLovin;
 
 namespace ELNEVAN.TripleMatchingLegend.UI
@@ -109,12 +110,12 @@ namespace ELNEVAN.TripleMatchingLegend.UI
             com.SetMoveItemList(moveItemList);
             RefreshMapActivity();
 
-            ScriptConst.User.Entity.AddListener("PropChange@UserCom", changeProps);
-            ScriptConst.Game.AddListener("OnRefreshMapActivity@LevelCom", OnRefreshMapActivity);
-            ScriptConst.Game.AddListener("OnSetMapItem@LevelCom", OnSetMapItem);
-            ScriptConst.Game.AddListener("OnLevelStart@GameMainCom", resetGame);
-            ScriptConst.User.Entity.AddListener("SourceChange@UserCom", changeUserSource);
-            ScriptConst.Game.AddListener("MSG_OnGuideExecute@GuideCom", changeGuide);
+            ScriptConst.User.Entity.AddListener(MsgConfig.MSG_UserPropChange, changeProps);
+            ScriptConst.Game.AddListener(MsgConfig.MSG_OnRefreshMapActivity, OnRefreshMapActivity);
+            ScriptConst.Game.AddListener(MsgConfig.MSG_OnSetMapItem, OnSetMapItem);
+            ScriptConst.Game.AddListener(MsgConfig.MSG_OnLevelStart, resetGame);
+            ScriptConst.User.Entity.AddListener(UserCom.MSG_UserSourceChange, changeUserSource);
+            ScriptConst.Game.AddListener(MsgConfig.MSG_OnGuideExecute, changeGuide);
             ScriptConst.User.Entity.AddListener(MSG_MoneyFlyEffect, flyEffect);
             ObjectBus.Add(this);
 
@@ -143,13 +144,13 @@ namespace ELNEVAN.TripleMatchingLegend.UI
         public void OnDestroy()
         {
             ObjectBus.Remove(this);
-            ScriptConst.User.Entity.RemoveListener("PropChange@UserCom", changeProps);
-            ScriptConst.Game.RemoveListener("OnRefreshMapActivity@LevelCom", OnRefreshMapActivity);
-            ScriptConst.Game.RemoveListener("OnLevelStart@GameMainCom", resetGame);
-            ScriptConst.User.Entity.RemoveListener("SourceChange@UserCom", changeUserSource);
-            ScriptConst.Game.RemoveListener("MSG_OnGuideExecute@GuideCom", changeGuide);
+            ScriptConst.User.Entity.RemoveListener(MsgConfig.MSG_UserPropChange, changeProps);
+            ScriptConst.Game.RemoveListener(MsgConfig.MSG_OnRefreshMapActivity, OnRefreshMapActivity);
+            ScriptConst.Game.RemoveListener(MsgConfig.MSG_OnLevelStart, resetGame);
+            ScriptConst.User.Entity.RemoveListener(UserCom.MSG_UserSourceChange, changeUserSource);
+            ScriptConst.Game.RemoveListener(MsgConfig.MSG_OnGuideExecute, changeGuide);
             ScriptConst.User.Entity.RemoveListener(MSG_MoneyFlyEffect, flyEffect);
-            ScriptConst.Game.RemoveListener("OnSetMapItem@LevelCom", OnSetMapItem);
+            ScriptConst.Game.RemoveListener(MsgConfig.MSG_OnSetMapItem, OnSetMapItem);
 
         }
 

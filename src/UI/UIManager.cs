@@ -30,7 +30,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
 
         public UIManager()
         {
-            this.root = UIPackage.CreateObject("TripleMatchingLegendUI", "RootPage").asCom;
+            this.root = UIPackage.CreateObject(ScriptConst.UIPackageName, "RootPage").asCom;
             this.root.SetSize(GRoot.inst.width, ScriptConst.UIHeight);
             this.root.fairyBatching = true;
             GRoot.inst.AddChild((GObject)this.root);
@@ -39,12 +39,12 @@ namespace ELNEVAN.TripleMatchingLegend.UI
         }
         public GComponent CreateObject(string name)
         {
-            return UIPackage.CreateObject("TripleMatchingLegendUI", name).asCom;
+            return UIPackage.CreateObject(ScriptConst.UIPackageName, name).asCom;
         }
 
         public GObject AddObject(string name, Vector2 pos)
         {
-            GObject com = UIPackage.CreateObject("TripleMatchingLegendUI", name);
+            GObject com = UIPackage.CreateObject(ScriptConst.UIPackageName, name);
             com.SetPivot(0.5f, 0.5f, true);
             com.SetXY(pos.x, pos.y);
             this.root.AddChild(com);
@@ -61,7 +61,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
             if (obj is IDialog)
             {
                 // The package component must share the class name of the dialog object.
-                GComponent viewCom = UIPackage.CreateObject("TripleMatchingLegendUI", name).asCom;
+                GComponent viewCom = UIPackage.CreateObject(ScriptConst.UIPackageName, name).asCom;
                 viewCom.name = key;
                 viewCom.SetSize(GRoot.inst.width, ScriptConst.UIHeight);
                 IDialog dialog = (IDialog)obj;

@@ -94,7 +94,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
             // The fly effect only runs when a positive amount arrived while the page was open.
             if ("AD".Equals(ScriptConst.UserSource)&&levelMoney>0)
             {
-                ScriptConst.User.Entity.SendMsg(new MsgData("MoneyFlyEffect@MainPage"));
+                ScriptConst.User.Entity.SendMsg(new MsgData(MainPage.MSG_MoneyFlyEffect));
             }
         }
 

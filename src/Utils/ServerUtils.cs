@@ -62,7 +62,7 @@ namespace ELNEVAN.TripleMatchingLegend.Utils {
                         Log.Debug("Get client source : " + src);
 
                         ScriptConst.UserSource = src;
-                        ScriptConst.User.Entity.SendMsg(new MsgData("SourceChange@UserCom"));
+                        ScriptConst.User.Entity.SendMsg(new MsgData(UserCom.MSG_UserSourceChange));
                     }, "source", source);
                 };
                 //AppsFly 初始化必须在最后，并且制定接收数据者
