@@ -53,9 +53,7 @@ namespace ELNEVAN.TripleMatchingLegend {
             }
            
 
-            // A scale of 1 means UIHeight equals the scaled root height.
-            float scale = 1f;
-            ScriptConst.UIHeight = GRoot.inst.height * scale;
+            ScriptConst.UIHeight = GRoot.inst.height;
             Log.Debug(string.Format("Screen.size: ({0},{1}),  UIHeight: {2}", GRoot.inst.width, GRoot.inst.height, ScriptConst.UIHeight));
 
             ScriptConst.AudioM = new AudioManager(audioLG);

@@ -3,7 +3,6 @@ using FairyGUI;
 using Nuts.ELNEVAN;
 using Nuts.ELNEVAN.Dynamic;
 using Nuts.ELNEVAN.Game;
-using ELNEVAN.TripleMatchingLegend.Actions;
 using Nuts.ELNEVAN.Loading;
 using Mirage.Unity.Utils;
 using UnityEngine;

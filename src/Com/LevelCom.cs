@@ -840,7 +840,6 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 					if (item.x_y_activate[j] && item.food_name[j] == name)
 					{
 						//点击
-						string temp = string.Format("{0}_{1}_{2}", i, j, name);
 						prompt_num++;
 						SetActivity(i, j);
 						//成功后，不做其他的提示了

@@ -37,7 +37,7 @@ namespace ELNEVAN.TripleMatchingLegend.Com
 
 		public void OnDestroy()
 		{
-			Mirage.Unity.Core.ObjectBus.Remove(this);
+			ObjectBus.Remove(this);
 			Entity = null;
 		}
 

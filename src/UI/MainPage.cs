@@ -100,7 +100,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
             // Children item1 to item18 must exist, so 18 moving tiles are handed to com.
             for (int i = 1; i < 19; i++)
             {
-                var item = root.GetChild("item" + (i).ToString()).asCom;
+                var item = root.GetChild("item" + i.ToString()).asCom;
                 GGraph trail = item.GetChild("effect_trail").asGraph;
                 PubUtils.PlayParticle("effect_trail", trail);
                 GGraph eliminate = item.GetChild("effect_eliminate").asGraph;

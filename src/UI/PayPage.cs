@@ -5,8 +5,8 @@ using FairyGUI;
 using Mirage.Msg;
 using Mirage.Sys;
 using Mirage.Unity.Core;
+using Nuts.PPA.Com.AppLovin;
 using UnityEngine;
-using Object = System.Object;
 using Random = UnityEngine.Random;
 
 namespace ELNEVAN.TripleMatchingLegend.UI
@@ -98,9 +98,9 @@ namespace ELNEVAN.TripleMatchingLegend.UI
                 // The dialog closes before the interstitial plays, so a failed ad only shows a
                 // scroll message.
                 ScriptConst.UIM.Close(view);
-                (ScriptConst.ADEntity.GetOrNewCom(typeof(Nuts.PPA.Com.AppLovin.InterADCom)) as Nuts.PPA.Com.AppLovin.InterADCom).Play(delegate(bool r)
+                (ScriptConst.ADEntity.GetOrNewCom(typeof(InterADCom)) as InterADCom).Play(delegate(bool r)
                 {
-                    Mirage.Sys.Log.Debug("【PayPage】Play inter AD : " + r);
+                    Log.Debug("【PayPage】Play inter AD : " + r);
                     if (!r)
                     {
                         PubUtils.ShowScrollMsg(ScriptConst.I18nM.GetString("ad_fail"));
@@ -136,7 +136,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
             });
         }
 
-        public Single OnFrame()
+        public float OnFrame()
         {
             tick++;
             

@@ -33,7 +33,7 @@ namespace ELNEVAN.TripleMatchingLegend.UI
             this.root = UIPackage.CreateObject(ScriptConst.UIPackageName, "RootPage").asCom;
             this.root.SetSize(GRoot.inst.width, ScriptConst.UIHeight);
             this.root.fairyBatching = true;
-            GRoot.inst.AddChild((GObject)this.root);
+            GRoot.inst.AddChild(this.root);
             this.bg = this.root.GetChild("bg").asImage;
             this.bg.visible = false;
         }

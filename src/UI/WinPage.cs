@@ -2,7 +2,9 @@ using ELNEVAN.TripleMatchingLegend.Config;
 using ELNEVAN.TripleMatchingLegend.Utils;
 using FairyGUI;
 using Mirage.Msg;
+using Mirage.Sys;
 using Mirage.Unity.Core;
+using Nuts.PPA.Com.AppLovin;
 using System.Globalization;
 
 using UnityEngine;
@@ -100,9 +102,9 @@ namespace ELNEVAN.TripleMatchingLegend.UI
 
         private void onClickVideo()
         {
-            (ScriptConst.ADEntity.GetOrNewCom(typeof(Nuts.PPA.Com.AppLovin.RewardADCom)) as Nuts.PPA.Com.AppLovin.RewardADCom).Play(delegate(bool r)
+            (ScriptConst.ADEntity.GetOrNewCom(typeof(RewardADCom)) as RewardADCom).Play(delegate(bool r)
                 {
-                    Mirage.Sys.Log.Debug("【WinPage】Play reward AD : " + r);
+                    Log.Debug("【WinPage】Play reward AD : " + r);
                     if (r)
                     {
                         // Gold, next level and close happen only after a successful ad; on failure

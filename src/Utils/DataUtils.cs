@@ -29,8 +29,7 @@ namespace ELNEVAN.TripleMatchingLegend.Utils {
 
         public static int ReadNumDataJson() {
             JSONNode mData = JSON.Parse(GameConst.Res.LoadZipText("level_datas","init_data.json"));
-            var mdata = mData["num"].AsInt;
-            return mdata;
+            return mData["num"].AsInt;
         }
 
         /// <summary>
